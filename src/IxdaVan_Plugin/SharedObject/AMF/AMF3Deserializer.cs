@@ -431,7 +431,7 @@ namespace SOReader.Sol.AMF
                 //this is not a reference - get the acutal time stamp
                 double millis = this.ReadDouble();
 
-                DateTime retVal = new DateTime(1970, 1, 1, 1, 0, 0, 0);
+                DateTime retVal = new DateTime(1970, 1, 1, 0, 0, 0, 0);
                 millis += TimeZone.CurrentTimeZone.GetUtcOffset(retVal).TotalMilliseconds;
                 retVal = retVal.Add(new TimeSpan((long)(millis * TimeSpan.TicksPerMillisecond)));
 
