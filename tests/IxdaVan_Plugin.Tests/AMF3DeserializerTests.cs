@@ -53,6 +53,27 @@ namespace IxdaVan_Plugin.Tests
         }
 
         [Fact]
+        public void DatesInSummerTimeUseTheOffsetOfTheirOwnDay()
+        {
+            //2020-07-01 12:00 UTC is 14:00 in Berlin, where the epoch is one hour from UTC
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                byte[] millis = BitConverter.GetBytes(1593604800000.0).Reverse().ToArray();
+                DateTime expected = new DateTime(2020, 7, 1, 14, 0, 0);
+                Assert.Equal(expected, Read(true, new byte[] { 0x08, 0x01 }.Concat(millis).ToArray())[0].Source);
+                Assert.Equal(expected, Read(false, new byte[] { 0x0b }.Concat(millis).Concat(new byte[] { 0, 0 }).ToArray())[0].Source);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
         public void PrintsNestedObjectWithReferenceToItself()
         {
             //{list: [1, <itself>], self: <itself>}

@@ -202,7 +202,7 @@ namespace SOReader.Sol.AMF
             reader.ReadInt16();
 
             DateTime retVal = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-            millis += TimeZone.CurrentTimeZone.GetUtcOffset(retVal).TotalMilliseconds;
+            millis += TimeZoneInfo.Local.GetUtcOffset(DateTime.UnixEpoch.AddMilliseconds(millis)).TotalMilliseconds;
             retVal = retVal.Add(new TimeSpan((long)(millis * TimeSpan.TicksPerMillisecond)));
 
             return new AMF0Date(retVal, this);

@@ -432,7 +432,7 @@ namespace SOReader.Sol.AMF
                 double millis = this.ReadDouble();
 
                 DateTime retVal = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-                millis += TimeZone.CurrentTimeZone.GetUtcOffset(retVal).TotalMilliseconds;
+                millis += TimeZoneInfo.Local.GetUtcOffset(DateTime.UnixEpoch.AddMilliseconds(millis)).TotalMilliseconds;
                 retVal = retVal.Add(new TimeSpan((long)(millis * TimeSpan.TicksPerMillisecond)));
 
                 AMF0Date ret_val = new AMF0Date(retVal, this);
