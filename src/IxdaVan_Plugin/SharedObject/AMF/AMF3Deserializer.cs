@@ -281,11 +281,7 @@ namespace SOReader.Sol.AMF
                 {
                     for (int i = 0; i < classDefinition.MemberCount; i++)
                     {
-                        long position = this.Reader.BaseStream.Position;
-
-                        String property_name = (String)classDefinition.GetProperty(i);
-                        Object property_value = ReadPacket();
-                        retVal.Put(property_name, property_value);
+                        retVal.Put(classDefinition.GetProperty(i), ReadPacket());
                     }
 
                     if (classDefinition.IsDynamic)
@@ -294,10 +290,7 @@ namespace SOReader.Sol.AMF
 
                         while (name.Length > 0)
                         {
-                            long position = this.Reader.BaseStream.Position;
-
-                            Object property_value = ReadPacket();
-                            retVal.Put(name, property_value);
+                            retVal.Put(name, ReadPacket());
                             name = (string)ReadString(true).Source;
                         }
                     }
@@ -346,10 +339,7 @@ namespace SOReader.Sol.AMF
 
                     while (hashName.Length > 0)
                     {
-                        long position = this.Reader.BaseStream.Position;
-
-                        IAMFBase element_value = ReadPacket();
-                        ((Dictionary<string, Object>)retVal.Source).Add(hashName, element_value);
+                        ((Dictionary<string, Object>)retVal.Source).Add(hashName, ReadPacket());
 
                         hashName = (string)ReadString(true).Source;
 
@@ -374,8 +364,7 @@ namespace SOReader.Sol.AMF
 
                     for (int i = 0; i < arraySize; i++)
                     {
-                        IAMFBase element_value = ReadPacket();
-                        ((ArrayList)retVal.Source).Add(element_value);
+                        ((ArrayList)retVal.Source).Add(ReadPacket());
                     }
                     return retVal;
 
