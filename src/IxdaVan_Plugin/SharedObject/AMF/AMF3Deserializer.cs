@@ -77,11 +77,11 @@ namespace SOReader.Sol.AMF
             {
                 //not a reference string
                 //remove the reference bit
-                int realLenght = CheckLength(StringLength >> 1);
+                int realLength = CheckLength(StringLength >> 1);
 
                 //then read the string
-                byte[] toReadCharacters = new byte[realLenght];
-                reader.Read(toReadCharacters, 0, realLenght);
+                byte[] toReadCharacters = new byte[realLength];
+                reader.Read(toReadCharacters, 0, realLength);
 
                 //Create a new string
                 AMF0String retVal = new AMF0String(toReadCharacters, this);
@@ -420,18 +420,18 @@ namespace SOReader.Sol.AMF
                 //this is not a reference - get the acutal time stamp
                 double millis = this.ReadDouble();
 
-                DateTime retVal = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+                DateTime date = new DateTime(1970, 1, 1, 0, 0, 0, 0);
                 millis += TimeZoneInfo.Local.GetUtcOffset(DateTime.UnixEpoch.AddMilliseconds(millis)).TotalMilliseconds;
-                retVal = retVal.Add(new TimeSpan((long)(millis * TimeSpan.TicksPerMillisecond)));
+                date = date.Add(new TimeSpan((long)(millis * TimeSpan.TicksPerMillisecond)));
 
-                AMF0Date ret_val = new AMF0Date(retVal, this);
+                AMF0Date retVal = new AMF0Date(date, this);
 
                 //add this date to the list of known Objects.
-                AddObjectReference(ret_val);
+                AddObjectReference(retVal);
 
-                ret_val.ObjectId = CountObjectReferences;
+                retVal.ObjectId = CountObjectReferences;
 
-                return ret_val;
+                return retVal;
             }
             else
             {
