@@ -42,11 +42,6 @@ namespace SOReader.Sol.AMF
             classDefinitions = new List<AMFClassDefinition>();
         }
 
-        public BinaryReader Reader
-        {
-            get { return reader; }
-        }
-
         private void AddStringReference(AMF0String element)
         {
             this.referenceableStrings.Add(element);
