@@ -201,11 +201,11 @@ namespace SOReader.Sol.AMF
             //the time zone that follows is ignored
             reader.ReadInt16();
 
-            DateTime retVal = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+            DateTime date = new DateTime(1970, 1, 1, 0, 0, 0, 0);
             millis += TimeZoneInfo.Local.GetUtcOffset(DateTime.UnixEpoch.AddMilliseconds(millis)).TotalMilliseconds;
-            retVal = retVal.Add(new TimeSpan((long)(millis * TimeSpan.TicksPerMillisecond)));
+            date = date.Add(new TimeSpan((long)(millis * TimeSpan.TicksPerMillisecond)));
 
-            return new AMF0Date(retVal, this);
+            return new AMF0Date(date, this);
         }
 
         internal virtual IAMFBase ReadXMLString()
