@@ -27,7 +27,7 @@ namespace SOReader.Sol.AMF.DataType
 
     public override string ToString()
     {
-        return "\"" + ((String)Source).ToString() + "\"";
+        return "\"" + Source + "\"";
     }
     
     }
