@@ -48,7 +48,7 @@ namespace IxdaVan_Plugin.Tests
                 values.Select(v => v.AmfType));
             //the epoch is midnight, shown in local time
             DateTime epoch = new DateTime(1970, 1, 1);
-            Assert.Equal(epoch.Add(TimeZone.CurrentTimeZone.GetUtcOffset(epoch)), values[5].Source);
+            Assert.Equal(epoch.Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.UnixEpoch)), values[5].Source);
             Assert.Equal(new byte[] { 0x01, 0xff }, values[6].Source);
         }
 
